@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.IO;
 using TagLib;
+using File = System.IO.File;
 
 namespace FileOps
 {
@@ -32,8 +33,8 @@ namespace FileOps
                     random = rnd.Next(0, length);
 
                     // The counter is taken before increment, so names start at 0; e.g. counter 2,
-                    // separator " - " and "a.mp3" give outputpath\2 - a.mp3.
-                    newfilepaths[counter] = outputpath + "\\" + counter.ToString() + seperator + files[random].Name;
+                    // separator " - " and "a.mp3" give outputpath/2 - a.mp3 (the separator of the platform).
+                    newfilepaths[counter] = outputpath + Path.DirectorySeparatorChar + counter.ToString() + seperator + files[random].Name;
                     File.Move(files[random].FullName, newfilepaths[counter]);
                     
                     // This removes the file just added so as to prevent repetition.
@@ -65,14 +66,14 @@ namespace FileOps
 
                 foreach (FileInfo file in files)
                 {
-                    // The trailing backslash lets the helper join folder and name by plain
+                    // The trailing directory separator lets the helper join folder and name by plain
                     // concatenation into the full path.
-                    string filepath = files[counter].DirectoryName + "\\";
+                    string filepath = files[counter].DirectoryName + Path.DirectorySeparatorChar;
                     string filename = files[counter].Name;
                     string newFileName = renameFileByTagSelection(selection, seperator, filepath, filename);
 
-                    string newFilePath = outputpath + "\\" + newFileName;
-                    string outputFolder = Path.GetFullPath(outputpath + "\\");
+                    string newFilePath = outputpath + Path.DirectorySeparatorChar + newFileName;
+                    string outputFolder = Path.GetFullPath(outputpath + Path.DirectorySeparatorChar);
                     // Tag text can contain "..", slashes or a rooted path, so the resolved target
                     // must still sit inside the output folder; the move is refused and the run
                     // stops before that file leaves the source.
@@ -123,7 +124,7 @@ namespace FileOps
                     return length.Properties.Duration.ToString() + seperator + fileName;
                 case SortByTag.ByPublisher:
                     TagLib.File Publisher = TagLib.File.Create(oldFileName + fileName);
-                    return Publisher.Tag.MusicIpId + seperator + fileName;
+                    return Publisher.Tag.Publisher + seperator + fileName;
                 case SortByTag.ByTitle:
                     TagLib.File Title = TagLib.File.Create(oldFileName + fileName);
                     return Title.Tag.Title + seperator + fileName;
