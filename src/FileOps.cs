@@ -37,8 +37,9 @@ namespace FileOps
                     newfilepaths[counter] = outputpath + Path.DirectorySeparatorChar + counter.ToString() + seperator + files[random].Name;
                     File.Move(files[random].FullName, newfilepaths[counter]);
                     
-                    // This removes the file just added so as to prevent repetition.
-                    files = folder.GetFiles("*.mp3");
+                    // This removes the file just added so as to prevent repetition; the list is not read
+                    // again, as moved files still match when the output folder is the source folder.
+                    files = files.Where((file, index) => index != random).ToArray();
                     length = files.Length;
 
                     // This counter is used to add the track number to the file name
@@ -121,7 +122,8 @@ namespace FileOps
                     return Genre.Tag.Genres[0] + seperator + fileName;
                 case SortByTag.ByLength:
                     TagLib.File length = TagLib.File.Create(oldFileName + fileName);
-                    return length.Properties.Duration.ToString() + seperator + fileName;
+                    // Colons are not allowed in file names on Windows or FAT drives, so dots stand in for them.
+                    return length.Properties.Duration.ToString().Replace(':', '.') + seperator + fileName;
                 case SortByTag.ByPublisher:
                     TagLib.File Publisher = TagLib.File.Create(oldFileName + fileName);
                     return Publisher.Tag.Publisher + seperator + fileName;

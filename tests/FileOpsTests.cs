@@ -49,6 +49,18 @@ namespace FileOps.Tests
         }
 
         [Fact]
+        public void ShuffleFiles_OutputIsSourceFolder_RenamesEachFileOnce()
+        {
+            foreach (string name in new[] { "a.mp3", "b.mp3" }) WriteMp3(name);
+
+            Assert.Equal(FeedbackStrings.Success, new FileOps().ShuffleFiles(source, source, " - "));
+
+            string[] moved = Names(source);
+            Assert.Equal(new[] { "0 - ", "1 - " }, moved.Select(n => n.Substring(0, 4)));
+            Assert.Equal(new[] { "a.mp3", "b.mp3" }, moved.Select(n => n.Substring(4)).OrderBy(n => n));
+        }
+
+        [Fact]
         public void ShuffleFiles_MissingOutputFolder_ReturnsFailureAndLeavesFiles()
         {
             WriteMp3("a.mp3");
@@ -67,7 +79,7 @@ namespace FileOps.Tests
         [InlineData(SortByTag.ByAlbum, "Blue - a.mp3")]
         [InlineData(SortByTag.ByYear, "2001 - a.mp3")]
         [InlineData(SortByTag.ByGenre, "Rock - a.mp3")]
-        [InlineData(SortByTag.ByLength, "00:00:00.2606250 - a.mp3")]
+        [InlineData(SortByTag.ByLength, "00.00.00.2606250 - a.mp3")]
         [InlineData(SortByTag.ByBitRate, "128 - a.mp3")]
         [InlineData(SortByTag.ByPublisher, "Acme - a.mp3")]
         [InlineData((SortByTag)9, "2 - a.mp3")]
