@@ -69,9 +69,9 @@ namespace FileOps
                 {
                     // The trailing directory separator lets the helper join folder and name by plain
                     // concatenation into the full path.
-                    string filepath = files[counter].DirectoryName + Path.DirectorySeparatorChar;
+                    string folderpath = files[counter].DirectoryName + Path.DirectorySeparatorChar;
                     string filename = files[counter].Name;
-                    string newFileName = renameFileByTagSelection(selection, seperator, filepath, filename);
+                    string newFileName = renameFileByTagSelection(selection, seperator, folderpath, filename);
 
                     string newFilePath = outputpath + Path.DirectorySeparatorChar + newFileName;
                     string outputFolder = Path.GetFullPath(outputpath + Path.DirectorySeparatorChar);
@@ -101,42 +101,42 @@ namespace FileOps
         /// Returns the chosen tag value, the separator and the original name; an empty AlbumArtists
         /// or Genres array makes the [0] lookup throw, which the caller reports as a failure.
         /// </summary>
-        private string renameFileByTagSelection(SortByTag selection, string seperator, string oldFileName, string fileName)
+        private string renameFileByTagSelection(SortByTag selection, string seperator, string folderPath, string fileName)
         {
             switch (selection)
             {
                 case SortByTag.ByAlbum:
-                    TagLib.File Album = TagLib.File.Create(oldFileName + fileName);
+                    TagLib.File Album = TagLib.File.Create(folderPath + fileName);
                     return Album.Tag.Album + seperator + fileName;
                 case SortByTag.ByAlbumArtist:
-                    TagLib.File AlbumArtist = TagLib.File.Create(oldFileName + fileName);
+                    TagLib.File AlbumArtist = TagLib.File.Create(folderPath + fileName);
                     return AlbumArtist.Tag.AlbumArtists[0] + seperator + fileName;
                 case SortByTag.ByBitRate:
-                    TagLib.File BitRate = TagLib.File.Create(oldFileName + fileName);
+                    TagLib.File BitRate = TagLib.File.Create(folderPath + fileName);
                     return BitRate.Properties.AudioBitrate +seperator+ fileName;
                 case SortByTag.ByComments:
-                    TagLib.File Comment = TagLib.File.Create(oldFileName + fileName);
+                    TagLib.File Comment = TagLib.File.Create(folderPath + fileName);
                     return Comment.Tag.Comment + seperator + fileName;
                 case SortByTag.ByGenre:
-                    TagLib.File Genre = TagLib.File.Create(oldFileName + fileName);
+                    TagLib.File Genre = TagLib.File.Create(folderPath + fileName);
                     return Genre.Tag.Genres[0] + seperator + fileName;
                 case SortByTag.ByLength:
-                    TagLib.File length = TagLib.File.Create(oldFileName + fileName);
+                    TagLib.File length = TagLib.File.Create(folderPath + fileName);
                     // Colons are not allowed in file names on Windows or FAT drives, so dots stand in for them.
                     return length.Properties.Duration.ToString().Replace(':', '.') + seperator + fileName;
                 case SortByTag.ByPublisher:
-                    TagLib.File Publisher = TagLib.File.Create(oldFileName + fileName);
+                    TagLib.File Publisher = TagLib.File.Create(folderPath + fileName);
                     return Publisher.Tag.Publisher + seperator + fileName;
                 case SortByTag.ByTitle:
-                    TagLib.File Title = TagLib.File.Create(oldFileName + fileName);
+                    TagLib.File Title = TagLib.File.Create(folderPath + fileName);
                     return Title.Tag.Title + seperator + fileName;
                 case SortByTag.ByYear:
-                    TagLib.File Year = TagLib.File.Create(oldFileName + fileName);
+                    TagLib.File Year = TagLib.File.Create(folderPath + fileName);
                     return Year.Tag.Year.ToString() + seperator + fileName;
                 // Any value without its own case, such as an integer cast to SortByTag, prefixes
                 // the track number.
                 default:
-                    TagLib.File Track = TagLib.File.Create(oldFileName + fileName);
+                    TagLib.File Track = TagLib.File.Create(folderPath + fileName);
                     return Track.Tag.Track.ToString() + seperator + fileName;
             }      
         }
