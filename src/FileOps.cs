@@ -61,7 +61,6 @@ namespace FileOps
             {
                 DirectoryInfo folder = new DirectoryInfo(path);
                 FileInfo[] files = folder.GetFiles("*.mp3");
-                int length = files.Length;
 
                 int counter = 0;
 
